@@ -6,8 +6,6 @@ using System.Windows.Forms;
 
 namespace uloha
 {
-  public delegate void Zmeneno();
-
   public class HraControl : UserControl
   {
       Hra h;
