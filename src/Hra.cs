@@ -117,6 +117,7 @@ namespace uloha
             }
             catch (Exception e)
             {
+                sr.Close();
                 started = false;
                 if (AITimer != null)
                     AITimer.Stop();
@@ -142,6 +143,7 @@ namespace uloha
             misto.orientace = char.Parse(nej[2]);
             pohyby = new char[ppoh];
             string q = sr.ReadLine();
+            sr.Close();
             for (int i = 0; i < ppoh; i++)
                 pohyby[i] = q[i];
             Trace.WriteLine("pozice = " + misto.x + " " + misto.y);

@@ -76,6 +76,34 @@ namespace uloha.Tests
             return (Button[])typeof(HraControl).GetField("cbs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hc);
         }
 
+        /// <summary>
+        /// Five move buttons of the hand, in the order to pick them, whose moves the program's own
+        /// check accepts and that do not end on '$'.
+        /// </summary>
+        int[] ValidPicks()
+        {
+            int[] picks = new int[5];
+            if (!FindPicks(picks, 0))
+                Assert.Fail("no five moves of the hand can be played");
+            return picks;
+        }
+
+        bool FindPicks(int[] picks, int n)
+        {
+            if (n == 5)
+            {
+                Pozice p = h.vyjdi(picks.Select(i => h.pohyby[i]).ToArray());
+                return !p.JeVubec() && h.policka[p.x, p.y] != '$';
+            }
+            for (int i = 0; i < Hra.ppoh; i++)
+            {
+                picks[n] = i;
+                if (!picks.Take(n).Contains(i) && FindPicks(picks, n + 1))
+                    return true;
+            }
+            return false;
+        }
+
         void ClickStart()
         {
             ((Button)form.Controls["button1"]).PerformClick();
@@ -101,6 +129,26 @@ namespace uloha.Tests
                 Assert.AreEqual(h.pohyby[i].ToString(), cbs[i].Text);
                 Assert.IsTrue(cbs[i].Enabled);
                 Assert.Contains(h.pohyby[i], "LRNDZ123".ToCharArray());
+            }
+        }
+
+        [Test]
+        public void PlayByHandSendsRoundsThatEndWhereThePreviewShowed()
+        {
+            ClickStart();
+            for (int round = 0; round < 2; round++)
+            {
+                Button[] cbs = MoveButtons();
+                int[] picks = ValidPicks();
+                foreach (int i in picks.Take(4))
+                    cbs[i].PerformClick();
+                Pozice end = h.udelej(h.najdikonec(), h.pohyby[picks[4]]);
+                cbs[picks[4]].PerformClick();
+                Application.DoEvents();
+
+                Assert.IsTrue(h.started);
+                Assert.AreEqual(0, h.navoleno.Count);
+                Assert.IsTrue(h.misto.Rovna(end), "stand-in sent " + h.misto + ", preview showed " + end);
             }
         }
     }
