@@ -435,7 +435,7 @@ namespace uloha
           // HraControl
           // 
           this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-          this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+          this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
           this.Controls.Add(this.label1);
           this.Controls.Add(this.nor);
           this.Controls.Add(this.ny);

@@ -71,9 +71,14 @@ namespace uloha.Tests
             return p;
         }
 
+        T Field<T>(string name)
+        {
+            return (T)typeof(HraControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hc);
+        }
+
         Button[] MoveButtons()
         {
-            return (Button[])typeof(HraControl).GetField("cbs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hc);
+            return Field<Button[]>("cbs");
         }
 
         /// <summary>
@@ -150,6 +155,14 @@ namespace uloha.Tests
                 Assert.AreEqual(0, h.navoleno.Count);
                 Assert.IsTrue(h.misto.Rovna(end), "stand-in sent " + h.misto + ", preview showed " + end);
             }
+        }
+
+        [Test]
+        public void MoveButtonsCancelAndNavigatorLieInsideTheBoardControl()
+        {
+            Control[] buttons = MoveButtons().Concat(new[] { hc.Controls["button2"], Field<Button>("bx") }).ToArray();
+            foreach (Control b in buttons)
+                Assert.IsTrue(hc.ClientRectangle.Contains(b.Bounds), b.Text + " at " + b.Bounds + " outside " + hc.ClientRectangle);
         }
     }
 }
