@@ -56,9 +56,9 @@ namespace uloha
 
         private void b_Click(object sender, EventArgs e)
         {
-            // Clears the chosen moves only; button states and the aktivni flags are reset later by
-            // RedoX when the game signals a change.
+            // Clears the chosen moves and gives back all nine move buttons of the round.
             h.navoleno = new List<char>();
+            RedoX();
             Invalidate();
         }
 

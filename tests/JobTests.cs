@@ -164,5 +164,26 @@ namespace uloha.Tests
             foreach (Control b in buttons)
                 Assert.IsTrue(hc.ClientRectangle.Contains(b.Bounds), b.Text + " at " + b.Bounds + " outside " + hc.ClientRectangle);
         }
+
+        [Test]
+        public void CancelGivesBackAllNineMovesOfTheRound()
+        {
+            ClickStart();
+            Button[] cbs = MoveButtons();
+            cbs[0].PerformClick();
+            cbs[1].PerformClick();
+
+            Field<Button>("bx").PerformClick();
+
+            Assert.AreEqual(0, h.navoleno.Count);
+            for (int i = 0; i < Hra.ppoh; i++)
+            {
+                Assert.AreEqual(h.pohyby[i].ToString(), cbs[i].Text);
+                Assert.IsTrue(cbs[i].Enabled);
+            }
+            cbs[1].PerformClick();
+            Assert.AreEqual(new[] { h.pohyby[1] }, h.navoleno.ToArray());
+            Assert.AreEqual("(1: " + h.pohyby[1] + ")", cbs[1].Text);
+        }
     }
 }
