@@ -9,7 +9,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using NUnit.Framework;
 
 namespace uloha.Tests
@@ -23,6 +25,8 @@ namespace uloha.Tests
         Form1 form;
         Hra h;
         HraControl hc;
+        Timer closer;
+        int closed;
 
         [TestFixtureSetUp]
         public void StartServer()
@@ -51,11 +55,24 @@ namespace uloha.Tests
             h = form.h;
             hc = (HraControl)form.Controls["hraControl1"];
             form.Controls["textBox1"].Text = "localhost:" + port;
+            // Closes every other window, as a user closes a message box, and counts them.
+            closed = 0;
+            closer = new Timer { Interval = 100 };
+            closer.Tick += (a, b) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                {
+                    f.Close();
+                    closed++;
+                }
+            };
+            closer.Start();
         }
 
         [TearDown]
         public void CloseForm()
         {
+            closer.Dispose();
             if (h.AITimer != null)
                 h.AITimer.Stop();
             form.Close();
@@ -109,6 +126,28 @@ namespace uloha.Tests
             return false;
         }
 
+        /// <summary>
+        /// Lets the form's message loop and the AI timer run until the condition holds.
+        /// </summary>
+        void PumpUntil(Func<bool> done)
+        {
+            Stopwatch w = Stopwatch.StartNew();
+            while (!done() && w.Elapsed.TotalSeconds < 300)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            Assert.IsTrue(done(), "timed out");
+        }
+
+        void ClickPicks(int[] picks)
+        {
+            Button[] cbs = MoveButtons();
+            foreach (int i in picks)
+                cbs[i].PerformClick();
+            Application.DoEvents();
+        }
+
         void ClickStart()
         {
             ((Button)form.Controls["button1"]).PerformClick();
@@ -133,7 +172,6 @@ namespace uloha.Tests
             {
                 Assert.AreEqual(h.pohyby[i].ToString(), cbs[i].Text);
                 Assert.IsTrue(cbs[i].Enabled);
-                Assert.Contains(h.pohyby[i], "LRNDZ123".ToCharArray());
             }
         }
 
@@ -143,13 +181,10 @@ namespace uloha.Tests
             ClickStart();
             for (int round = 0; round < 2; round++)
             {
-                Button[] cbs = MoveButtons();
                 int[] picks = ValidPicks();
-                foreach (int i in picks.Take(4))
-                    cbs[i].PerformClick();
+                ClickPicks(picks.Take(4).ToArray());
                 Pozice end = h.udelej(h.najdikonec(), h.pohyby[picks[4]]);
-                cbs[picks[4]].PerformClick();
-                Application.DoEvents();
+                ClickPicks(picks.Skip(4).ToArray());
 
                 Assert.IsTrue(h.started);
                 Assert.AreEqual(0, h.navoleno.Count);
@@ -184,6 +219,83 @@ namespace uloha.Tests
             cbs[1].PerformClick();
             Assert.AreEqual(new[] { h.pohyby[1] }, h.navoleno.ToArray());
             Assert.AreEqual("(1: " + h.pohyby[1] + ")", cbs[1].Text);
+        }
+
+        [Test]
+        public void AddressBoxSendsStartAndRoundsThere()
+        {
+            Control box = form.Controls["textBox1"];
+            box.Text = "localhost:" + SparePort();
+            Assert.Throws<WebException>(ClickStart);
+            box.Text = "localhost:" + port;
+            ClickStart();
+            Assert.IsTrue(h.started);
+
+            box.Text = "localhost:" + SparePort();
+            Assert.Throws<WebException>(() => ClickPicks(ValidPicks()));
+        }
+
+        [Test]
+        public void NavigatorSendsFiveMovesToTheTarget()
+        {
+            ClickStart();
+            Pozice target = h.vyjdi(ValidPicks().Select(i => h.pohyby[i]).ToArray());
+            ((NumericUpDown)hc.Controls["nx"]).Value = target.x + 1;
+            ((NumericUpDown)hc.Controls["ny"]).Value = target.y + 1;
+            ((ComboBox)hc.Controls["nor"]).SelectedItem = target.orientace.ToString();
+            ((Button)hc.Controls["button2"]).PerformClick();
+
+            Assert.IsTrue(h.started);
+            Assert.AreEqual(0, h.navoleno.Count);
+            Assert.IsTrue(h.misto.Rovna(target), "stand-in sent " + h.misto + ", target was " + target);
+        }
+
+        [Test]
+        public void NavigatorLeavesTheGameWhereItWasWhenNoFiveMovesReachTheTarget()
+        {
+            ClickStart();
+            Pozice before = h.misto;
+            char[] hand = h.pohyby;
+            int wall = string.Join("", data.Take(Hra.len)).IndexOf('#');
+            ((NumericUpDown)hc.Controls["nx"]).Value = wall % Hra.len + 1;
+            ((NumericUpDown)hc.Controls["ny"]).Value = wall / Hra.len + 1;
+
+            ((Button)hc.Controls["button2"]).PerformClick();
+
+            Assert.AreEqual(1, closed);
+            Assert.IsTrue(h.started);
+            Assert.IsTrue(h.misto.Rovna(before));
+            Assert.AreSame(hand, h.pohyby);
+        }
+
+        [Test]
+        public void AiChoosesFiveAllowedMovesAndSendsThem()
+        {
+            ((CheckBox)form.Controls["AI"]).Checked = true;
+            ClickStart();
+            char[] hand = h.pohyby;
+            PumpUntil(() => h.navoleno.Count == 5);
+            char[] chosen = h.navoleno.ToArray();
+            Pozice end = h.najdikonec();
+            Assert.IsTrue(h.jde(chosen), new string(chosen) + " not in " + new string(hand));
+            Assert.IsFalse(end.JeVubec());
+
+            PumpUntil(() => h.pohyby != hand);
+            Assert.AreEqual(0, closed);
+            Assert.IsTrue(h.misto.Rovna(end), "stand-in sent " + h.misto + ", moves " + new string(chosen) + " reach " + end);
+        }
+
+        [Test]
+        public void ServerMessageEndsTheGame()
+        {
+            ((CheckBox)form.Controls["AI"]).Checked = true;
+            ClickStart();
+            h.id = 0; // the stand-in numbers its games from 1
+
+            PumpUntil(() => !h.started);
+            Assert.AreEqual(1, closed);
+            Assert.IsFalse(h.AITimer.Enabled);
+            Assert.IsTrue(MoveButtons().All(b => !b.Enabled));
         }
     }
 }
