@@ -60,7 +60,7 @@ namespace uloha.Tests
             closer = new Timer { Interval = 100 };
             closer.Tick += (a, b) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(o => o != form).ToList())
                 {
                     f.Close();
                     closed++;
