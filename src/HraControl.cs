@@ -64,7 +64,7 @@ namespace uloha
 
       void kliknuto(int i)
       {
-          if (!aktivni[i])
+          if (!aktivni[i] && h.navoleno.Count < 5)
           {
               aktivni[i] = true;
               // The move code is taken before the caption is rewritten below, which would
@@ -78,8 +78,8 @@ namespace uloha
               
           }
 
-          // Runs on every click, including clicks on an already used button, so a complete
-          // five-move selection is re-checked without adding anything.
+          // Runs on every click, so once five moves are chosen a further click re-checks them
+          // without adding anything.
           if (h.navoleno.Count == 5)
           {
               if (h.najdikonec().JeVubec())

@@ -105,22 +105,22 @@ namespace uloha.Tests
         int[] ValidPicks()
         {
             int[] picks = new int[5];
-            if (!FindPicks(picks, 0))
+            if (!FindPicks(picks, 0, true))
                 Assert.Fail("no five moves of the hand can be played");
             return picks;
         }
 
-        bool FindPicks(int[] picks, int n)
+        bool FindPicks(int[] picks, int n, bool valid)
         {
             if (n == 5)
             {
                 Pozice p = h.vyjdi(picks.Select(i => h.pohyby[i]).ToArray());
-                return !p.JeVubec() && h.policka[p.x, p.y] != '$';
+                return valid ? !p.JeVubec() && h.policka[p.x, p.y] != '$' : p.JeVubec();
             }
             for (int i = 0; i < Hra.ppoh; i++)
             {
                 picks[n] = i;
-                if (!picks.Take(n).Contains(i) && FindPicks(picks, n + 1))
+                if (!picks.Take(n).Contains(i) && FindPicks(picks, n + 1, valid))
                     return true;
             }
             return false;
@@ -190,6 +190,22 @@ namespace uloha.Tests
                 Assert.AreEqual(0, h.navoleno.Count);
                 Assert.IsTrue(h.misto.Rovna(end), "stand-in sent " + h.misto + ", preview showed " + end);
             }
+        }
+
+        [Test]
+        public void FiveMovesThatCannotBeWalkedAreCheckedAgainOnAnotherClick()
+        {
+            int[] picks = new int[5];
+            do
+                ClickStart(); // a new hand, until five of its moves lead off the board or into a wall
+            while (!FindPicks(picks, 0, false));
+            ClickPicks(picks);
+            Assert.AreEqual(1, closed);
+
+            MoveButtons().First(b => b.Enabled).PerformClick();
+
+            Assert.AreEqual(picks.Select(i => h.pohyby[i]).ToArray(), h.navoleno.ToArray());
+            Assert.AreEqual(2, closed);
         }
 
         [Test]
