@@ -165,6 +165,7 @@ namespace uloha
                           Font fontx = new Font("Arial", 14, FontStyle.Bold);
                           SizeF stringSizex = g.MeasureString("$", fontx);
                           g.DrawString("$", fontx, Brushes.Yellow, 20 * x + 10 - stringSizex.Width / 2, 20 * y + 10 - stringSizex.Height / 2);
+                          fontx.Dispose();
                           break;
                       case '.':
                           g.FillRectangle(Brushes.White, new Rectangle(20 * x, 20 * y, 20, 20));
@@ -196,7 +197,8 @@ namespace uloha
 
                           // Yellow line of 10 px from the cell centre toward the heading; cells
                           // are 20 px, so it ends on the cell edge.
-                          g.DrawLine(new Pen(Color.Yellow,5), new Point(20 * x + 10,20 *y +10), new Point(20 * x + 10 + 10 * mx, 20 *y + 10 + 10 * my));
+                          using (Pen pen = new Pen(Color.Yellow,5))
+                              g.DrawLine(pen, new Point(20 * x + 10,20 *y +10), new Point(20 * x + 10 + 10 * mx, 20 *y + 10 + 10 * my));
                           break;
                       case 'X':
                           g.FillRectangle(Brushes.Black, new Rectangle(20 * x, 20 * y, 20, 20));
@@ -252,6 +254,7 @@ namespace uloha
                   Font fontx = new Font("Arial", 14, FontStyle.Bold);
                   SizeF stringSizex = g.MeasureString((i + 1).ToString(), fontx);
                   g.DrawString((i + 1).ToString(), fontx, Brushes.Red, 20 * po.x + 10 - stringSizex.Width / 2, 20 * po.y + 10 - stringSizex.Height / 2);
+                  fontx.Dispose();
 
               }
 
@@ -279,7 +282,8 @@ namespace uloha
                           break;
                   }
 
-                  g.DrawLine(new Pen(Color.Green, 5), new Point(20 * vysl.x + 10, 20 * vysl.y + 10), new Point(20 * vysl.x + 10 + 10 * mx, 20 * vysl.y + 10 + 10 * my));
+                  using (Pen pen = new Pen(Color.Green, 5))
+                      g.DrawLine(pen, new Point(20 * vysl.x + 10, 20 * vysl.y + 10), new Point(20 * vysl.x + 10 + 10 * mx, 20 * vysl.y + 10 + 10 * my));
 
               }
               else
