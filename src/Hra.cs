@@ -345,6 +345,7 @@ namespace uloha
             started = true;
             if (AITimer != null)
                 AITimer.Stop();
+            aiWorking = false;
             Load("start");
             if (ai)
             {
@@ -356,8 +357,8 @@ namespace uloha
         }
         int c = 0;
         /// <summary>
-        /// Set when the AI has chosen moves and cleared when they are sent, so no new choice is
-        /// computed before the last one is sent.
+        /// Set when the AI has chosen moves and cleared when they are sent or a new game starts, so
+        /// no new choice is computed before the last one is sent.
         /// </summary>
         bool aiWorking = false;
         private void AITimer_Tick(object sender, EventArgs e)

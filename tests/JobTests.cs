@@ -289,10 +289,20 @@ namespace uloha.Tests
         {
             ((CheckBox)form.Controls["AI"]).Checked = true;
             ClickStart();
-            char[] hand = h.pohyby;
             PumpUntil(() => h.navoleno.Count == 5);
-            char[] chosen = h.navoleno.ToArray();
-            Pozice end = h.najdikonec();
+            char[] hand, chosen;
+            Pozice end;
+            int starts = 0;
+            do
+            {
+                ClickStart(); // a new game, the first while the AI's choice waits to be sent
+                hand = h.pohyby;
+                PumpUntil(() => h.navoleno.Count == 5);
+                chosen = h.navoleno.ToArray();
+                end = h.najdikonec();
+            }
+            // When no five moves bring the treasure nearer, the AI takes the first five of the hand.
+            while (end.JeVubec() && chosen.SequenceEqual(hand.Take(5)) && ++starts < 5);
             Assert.IsTrue(h.jde(chosen), new string(chosen) + " not in " + new string(hand));
             Assert.IsFalse(end.JeVubec());
 
