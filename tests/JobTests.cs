@@ -105,8 +105,8 @@ namespace uloha.Tests
         int[] ValidPicks()
         {
             int[] picks = new int[5];
-            if (!FindPicks(picks, 0, true))
-                Assert.Fail("no five moves of the hand can be played");
+            while (!FindPicks(picks, 0, true))
+                ClickStart(); // a new game, as no five moves of this hand can be played
             return picks;
         }
 
