@@ -99,14 +99,15 @@ namespace uloha.Tests
         }
 
         /// <summary>
-        /// Five move buttons of the hand, in the order to pick them, whose moves the program's own
-        /// check accepts and that do not end on '$'.
+        /// Five move buttons of the hand, in the order to pick them: when valid, moves that the
+        /// program's own check accepts and that do not end on '$'; else moves that lead off the board
+        /// or into a wall. A hand with no such five is replaced by a new game.
         /// </summary>
-        int[] ValidPicks()
+        int[] Picks(bool valid)
         {
             int[] picks = new int[5];
-            while (!FindPicks(picks, 0, true))
-                ClickStart(); // a new game, as no five moves of this hand can be played
+            while (!FindPicks(picks, 0, valid))
+                ClickStart();
             return picks;
         }
 
@@ -181,7 +182,7 @@ namespace uloha.Tests
             ClickStart();
             for (int round = 0; round < 2; round++)
             {
-                int[] picks = ValidPicks();
+                int[] picks = Picks(true);
                 ClickPicks(picks.Take(4).ToArray());
                 Pozice end = h.udelej(h.najdikonec(), h.pohyby[picks[4]]);
                 ClickPicks(picks.Skip(4).ToArray());
@@ -195,10 +196,8 @@ namespace uloha.Tests
         [Test]
         public void FiveMovesThatCannotBeWalkedAreCheckedAgainOnAnotherClick()
         {
-            int[] picks = new int[5];
-            do
-                ClickStart(); // a new hand, until five of its moves lead off the board or into a wall
-            while (!FindPicks(picks, 0, false));
+            ClickStart();
+            int[] picks = Picks(false);
             ClickPicks(picks);
             Assert.AreEqual(1, closed);
 
@@ -247,15 +246,16 @@ namespace uloha.Tests
             ClickStart();
             Assert.IsTrue(h.started);
 
+            int[] picks = Picks(true);
             box.Text = "localhost:" + SparePort();
-            Assert.Throws<WebException>(() => ClickPicks(ValidPicks()));
+            Assert.Throws<WebException>(() => ClickPicks(picks));
         }
 
         [Test]
         public void NavigatorSendsFiveMovesToTheTarget()
         {
             ClickStart();
-            Pozice target = h.vyjdi(ValidPicks().Select(i => h.pohyby[i]).ToArray());
+            Pozice target = h.vyjdi(Picks(true).Select(i => h.pohyby[i]).ToArray());
             ((NumericUpDown)hc.Controls["nx"]).Value = target.x + 1;
             ((NumericUpDown)hc.Controls["ny"]).Value = target.y + 1;
             ((ComboBox)hc.Controls["nor"]).SelectedItem = target.orientace.ToString();
