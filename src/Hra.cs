@@ -62,40 +62,9 @@ namespace uloha
         public Pozice misto;
         public bool ai;
         /// <summary>
-        /// Backing delegate of HraZmenena; Load, AI and AI2 invoke it directly after changing
-        /// state.
+        /// Load, AI and AI2 raise it after changing state.
         /// </summary>
-        private Zmeneno j;
-        public event Zmeneno HraZmenena
-        {
-            add
-            {
-                Zmeneno newEventHandler;
-                Zmeneno eventHandler = this.j;
-                // If another thread replaced the delegate between the read and the exchange,
-                // CompareExchange returns that newer value and the loop retries with it, so no
-                // subscription is lost; remove works the same way.
-                do
-                {
-                    newEventHandler = eventHandler;
-                    Zmeneno value2 = (Zmeneno)Delegate.Combine(newEventHandler, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<Zmeneno>(ref this.j, value2, newEventHandler);
-                }
-                while (eventHandler != newEventHandler);
-            }
-            remove
-            {
-                Zmeneno newEventHandler;
-                Zmeneno eventHandler = this.j;
-                do
-                {
-                    newEventHandler = eventHandler;
-                    Zmeneno value2 = (Zmeneno)Delegate.Remove(newEventHandler, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<Zmeneno>(ref this.j, value2, newEventHandler);
-                }
-                while (eventHandler != newEventHandler);
-            }
-        }
+        public event Zmeneno HraZmenena;
         public static string adresa = "localhost:8000";
 
         #region Ziskani pozice
@@ -121,8 +90,8 @@ namespace uloha
                 started = false;
                 if (AITimer != null)
                     AITimer.Stop();
-                if (j != null)
-                    j();
+                if (HraZmenena != null)
+                    HraZmenena();
                 MessageBox.Show(s);
                 return;
             }
@@ -148,8 +117,8 @@ namespace uloha
                 pohyby[i] = q[i];
             Trace.WriteLine("pozice = " + misto.x + " " + misto.y);
             navoleno = new List<char>();
-            if (j != null)
-                j();
+            if (HraZmenena != null)
+                HraZmenena();
         }
         #endregion
         #region orientacni efekty
@@ -684,7 +653,7 @@ namespace uloha
             else
                 foreach (char c in yo)
                     navoleno.Add(c);
-            j();
+            HraZmenena();
         }
         /// <summary>
         /// Runs a full search from each candidate's end, up to 32768 searches, and keeps the
@@ -715,7 +684,7 @@ namespace uloha
             }
             foreach (char c in yo)
                 navoleno.Add(c);
-            j();
+            HraZmenena();
         }
 
         #endregion
