@@ -39,7 +39,7 @@ namespace uloha
         }
         public bool Rovna(Pozice c) { return x == c.x && y == c.y && orientace == c.orientace; }
         public bool JeVubec() { return x < 0 && y < 0; }
-        public Pozice(int a, int b) { x = a; y = b; ; orientace = 'N'; }
+        public Pozice(int a, int b) { x = a; y = b; orientace = 'N'; }
     }
     public delegate void VypadaStejne(Pozice misto);
     public delegate void Zmeneno();
@@ -84,7 +84,7 @@ namespace uloha
 
                 id = long.Parse(s);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 sr.Close();
                 started = false;
@@ -453,7 +453,6 @@ namespace uloha
         {
             List<char[]> cP = new List<char[]>();
             char[] chx = new char[5];
-            List<char> rltch = new List<char>();
             for (int i = 0; i < Math.Pow(pf.Length, 5); i++)
             {
                 int g = pf.Length;
@@ -466,9 +465,6 @@ namespace uloha
                 if (jde(chx))
                 {
                     Pozice homeofk = vyjdi(chx);
-                    string q = "";
-                    foreach (char c in chx)
-                        q += c;
                     if (!homeofk.Rovna(Pozice.Vubec()))
                     {
                         cP.Add(chx);
