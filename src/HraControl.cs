@@ -24,9 +24,9 @@ namespace uloha
         {
             InitializeComponent();
 
-            cbs = new Button[9];
-            aktivni = new bool[9];
-            for (int i = 0; i < 9; i++)
+            cbs = new Button[Hra.ppoh];
+            aktivni = new bool[Hra.ppoh];
+            for (int i = 0; i < Hra.ppoh; i++)
             {
                 aktivni[i] = false;
                 cbs[i] = new Button();
@@ -103,7 +103,7 @@ namespace uloha
           if (h.started)
           {
 
-              for (int i = 0; i < 9; i++)
+              for (int i = 0; i < Hra.ppoh; i++)
               {
                   aktivni[i] = false;
                   // Button captions are rebuilt from pohyby; kliknuto reads the first character of
@@ -115,7 +115,7 @@ namespace uloha
           }
           else
           {
-              for (int i = 0; i < 9; i++)
+              for (int i = 0; i < Hra.ppoh; i++)
 
                   cbs[i].Enabled = false;
 
@@ -149,9 +149,9 @@ namespace uloha
 
           int mx = 0;
           int my = 0;
-          for (int x = 0; x < 20; x++)
+          for (int x = 0; x < Hra.len; x++)
           {
-              for (int y = 0; y < 20; y++)
+              for (int y = 0; y < Hra.len; y++)
               {
 
                   switch (h.xmisto(x, y))
@@ -294,10 +294,10 @@ namespace uloha
 
           // Grid lines are drawn last so they stay visible over the filled cells; only 20 lines
           // each way, so the right and bottom borders at 400 are not drawn.
-          for (int i = 0; i < 20; i++)
+          for (int i = 0; i < Hra.len; i++)
               g.DrawLine(Pens.Gray, new Point(i * 20, 0), new Point(i * 20, 400));
 
-          for (int i = 0; i < 20; i++)
+          for (int i = 0; i < Hra.len; i++)
               g.DrawLine(Pens.Gray, new Point(0, i * 20), new Point(400, i * 20));
       }
 
