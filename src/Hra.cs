@@ -105,11 +105,11 @@ namespace uloha
                 }
             }
             s = sr.ReadLine();
-            string[] nej = s.Split(' ');
+            string[] souradnice = s.Split(' ');
             // Converted to zero-based, so "1 1 N" becomes (0, 0) facing 'N'.
-            misto.x = int.Parse(nej[0]) - 1;
-            misto.y = int.Parse(nej[1]) - 1;
-            misto.orientace = char.Parse(nej[2]);
+            misto.x = int.Parse(souradnice[0]) - 1;
+            misto.y = int.Parse(souradnice[1]) - 1;
+            misto.orientace = char.Parse(souradnice[2]);
             pohyby = new char[ppoh];
             string q = sr.ReadLine();
             sr.Close();
@@ -324,7 +324,7 @@ namespace uloha
                 AITimer.Start();
             }
         }
-        int c = 0;
+        int tik = 0;
         /// <summary>
         /// Set when the AI has chosen moves and cleared when they are sent or a new game starts, so
         /// no new choice is computed before the last one is sent.
@@ -336,7 +336,7 @@ namespace uloha
             // After a load, an even tick with no moves runs AI; the next odd tick does nothing,
             // and the following even tick sends. Later rounds alternate between computing and
             // sending. AI runs on the UI thread, so the window stalls while it searches.
-            if (c % 2 == 0 && navoleno.Count > 0)
+            if (tik % 2 == 0 && navoleno.Count > 0)
             {
                 aiWorking = false;
                 Preposli();
@@ -346,7 +346,7 @@ namespace uloha
                 aiWorking = true;
                 AI();
             }
-            c = (c + 1) % 2;
+            tik = (tik + 1) % 2;
         }
         /// <summary>
         /// Moves L,1,2,R,Z with id 7 give "kolo?id=7&amp;pohyby=L12RZ"; the reply has the start
@@ -415,8 +415,8 @@ namespace uloha
         /// </summary>
         public List<char> PathFind(Pozice p)
         {
-            char[] chx = new char[5];
-            List<char> rltch = new List<char>();
+            char[] tahy = new char[5];
+            List<char> cesta = new List<char>();
             for (int i = 0; i < Math.Pow(pf.Length, 5); i++)
             {
                 int g = pf.Length;
@@ -426,24 +426,24 @@ namespace uloha
                     // R R L L L.
                     int um = (i % g) / (g / pf.Length);
                     g *= pf.Length;
-                    chx[k] = pf[um];
+                    tahy[k] = pf[um];
                 }
-                if (jde(chx))
+                if (jde(tahy))
                 {
-                    Pozice homeofk = vyjdi(chx);
+                    Pozice konec = vyjdi(tahy);
                     string q = "";
-                    foreach (char c in chx)
+                    foreach (char c in tahy)
                         q += c;
-                    if (!homeofk.Rovna(Pozice.Vubec())) Trace.WriteLine(q + "=>" + homeofk);
-                    if (homeofk.x == p.x && homeofk.y == p.y && homeofk.orientace == p.orientace)
+                    if (!konec.Rovna(Pozice.Vubec())) Trace.WriteLine(q + "=>" + konec);
+                    if (konec.x == p.x && konec.y == p.y && konec.orientace == p.orientace)
                     {
-                        foreach (char y in chx)
-                            rltch.Add(y);
+                        foreach (char y in tahy)
+                            cesta.Add(y);
                         break;
                     }
                 }
             }
-            return rltch;
+            return cesta;
         }
         /// <summary>
         /// Every allowed five-move sequence that does not fail, in index order; the same letters in
@@ -451,8 +451,8 @@ namespace uloha
         /// </summary>
         public List<char[]> MoznePohyby()
         {
-            List<char[]> cP = new List<char[]>();
-            char[] chx = new char[5];
+            List<char[]> mozne = new List<char[]>();
+            char[] tahy = new char[5];
             for (int i = 0; i < Math.Pow(pf.Length, 5); i++)
             {
                 int g = pf.Length;
@@ -460,31 +460,31 @@ namespace uloha
                 {
                     int um = (i % g) / (g / pf.Length);
                     g *= pf.Length;
-                    chx[k] = pf[um];
+                    tahy[k] = pf[um];
                 }
-                if (jde(chx))
+                if (jde(tahy))
                 {
-                    Pozice homeofk = vyjdi(chx);
-                    if (!homeofk.Rovna(Pozice.Vubec()))
+                    Pozice konec = vyjdi(tahy);
+                    if (!konec.Rovna(Pozice.Vubec()))
                     {
-                        cP.Add(chx);
+                        mozne.Add(tahy);
                         // The list now holds that array, so decoding continues into a new one;
                         // reusing it would overwrite the stored entry.
-                        chx = new char[5];
+                        tahy = new char[5];
                     }
                 }
             }
-            return cP;
+            return mozne;
         }
 
         #endregion
         #region Ai
         /// <summary>
-        /// Fewest moves from the last rekalkulace start, indexed [x, y, rc(facing)]; 99999 means
-        /// unreached.
+        /// Fewest moves from the last rekalkulace start, indexed [x, y, cisloSmeru(facing)]; 99999
+        /// means unreached.
         /// </summary>
         private int[,,] vzdalenosti;
-        public int rc(char c)
+        public int cisloSmeru(char c)
         {
             switch (c)
             {
@@ -513,7 +513,7 @@ namespace uloha
                 for (int j = 0; j < len; j++)
                     for (int k = 0; k < 4; k++)
                         vzdalenosti[i, j, k] = 99999;
-            vzdalenosti[tgt.x, tgt.y, rc(tgt.orientace)] = 0;
+            vzdalenosti[tgt.x, tgt.y, cisloSmeru(tgt.orientace)] = 0;
             Queue<PoziceA> q = new Queue<PoziceA>();
             PoziceA p;
             p.P = tgt;
@@ -543,15 +543,15 @@ namespace uloha
                 for (int m = 0; m < A.Length; m++)
                 {
                     Pozice z = A[m];
-                    if (!z.Rovna(Pozice.Vubec()) && (vzdalenosti[z.x, z.y, rc(z.orientace)] > vzdalenosti[gP.x, gP.y, rc(gP.orientace)] + 1))
+                    if (!z.Rovna(Pozice.Vubec()) && (vzdalenosti[z.x, z.y, cisloSmeru(z.orientace)] > vzdalenosti[gP.x, gP.y, cisloSmeru(gP.orientace)] + 1))
                     {
-                        vzdalenosti[z.x, z.y, rc(z.orientace)] = vzdalenosti[gP.x, gP.y, rc(gP.orientace)] + 1;
-                        PoziceA xd;
-                        xd.P = z;
-                        xd.brano = new bool[pf.Length];
+                        vzdalenosti[z.x, z.y, cisloSmeru(z.orientace)] = vzdalenosti[gP.x, gP.y, cisloSmeru(gP.orientace)] + 1;
+                        PoziceA dalsi;
+                        dalsi.P = z;
+                        dalsi.brano = new bool[pf.Length];
                         for (int i = 0; i < pf.Length; i++)
-                            xd.brano[i] = g.brano[i] || (i == m);
-                        q.Enqueue(xd);
+                            dalsi.brano[i] = g.brano[i] || (i == m);
+                        q.Enqueue(dalsi);
                     }
                 }
             }
@@ -575,15 +575,15 @@ namespace uloha
             while (q.Count > 0)
             {
                 Pozice p = q.Dequeue();
-                Pozice[] cts = { new Pozice(p.x - 1, p.y), new Pozice(p.x + 1, p.y), new Pozice(p.x, p.y + 1), new Pozice(p.x, p.y - 1) };
-                for (int i = 0; i < cts.Length; i++)
+                Pozice[] sousede = { new Pozice(p.x - 1, p.y), new Pozice(p.x + 1, p.y), new Pozice(p.x, p.y + 1), new Pozice(p.x, p.y - 1) };
+                for (int i = 0; i < sousede.Length; i++)
                 {
-                    if (cts[i].x < 0 || cts[i].y < 0 || cts[i].x >= len || cts[i].y >= len || policka[cts[i].x, cts[i].y] == '#' || policka[cts[i].x, cts[i].y] == 'X')
-                        cts[i] = Pozice.Vubec();
+                    if (sousede[i].x < 0 || sousede[i].y < 0 || sousede[i].x >= len || sousede[i].y >= len || policka[sousede[i].x, sousede[i].y] == '#' || policka[sousede[i].x, sousede[i].y] == 'X')
+                        sousede[i] = Pozice.Vubec();
                 }
-                for (int i = 0; i < cts.Length; i++)
+                for (int i = 0; i < sousede.Length; i++)
                 {
-                    Pozice x = cts[i];
+                    Pozice x = sousede[i];
                     if (!x.JeVubec() && vzdalenosti2[x.x, x.y] > vzdalenosti2[p.x, p.y] + 1)
                     {
                         vzdalenosti2[x.x, x.y] = vzdalenosti2[p.x, p.y] + 1;
@@ -625,29 +625,29 @@ namespace uloha
         public void AI2()
         {
             Trace.WriteLine("resorting to AI2...");
-            char[] yo = null;
+            char[] nejlepsi = null;
             rekalkulace2(misto);
             int initmin = minimum_vc2();
-            foreach (char[] char5 in MoznePohyby())
+            foreach (char[] tahy in MoznePohyby())
             {
-                Pozice yd = vyjdi(char5);
-                rekalkulace2(yd);
+                Pozice konec = vyjdi(tahy);
+                rekalkulace2(konec);
                 if (initmin > minimum_vc2())
                 {
-                    yo = char5;
+                    nejlepsi = tahy;
                     initmin = minimum_vc2();
                 }
             }
 
             navoleno = new List<char>();
-            if (yo == null)
+            if (nejlepsi == null)
             {
                 for (int i = 0; i < 5; i++)
                     navoleno.Add(pohyby[i]);
                 Trace.WriteLine("What the bloody hell?!");
             }
             else
-                foreach (char c in yo)
+                foreach (char c in nejlepsi)
                     navoleno.Add(c);
             HraZmenena();
         }
@@ -657,28 +657,28 @@ namespace uloha
         /// </summary>
         public void AI()
         {
-            char[] yo = null;
+            char[] nejlepsi = null;
 
             rekalkulace(misto);
             int initmin = minimum_vc();
-            foreach (char[] char5 in MoznePohyby())
+            foreach (char[] tahy in MoznePohyby())
             {
-                Pozice yd = vyjdi(char5);
-                rekalkulace(yd);
+                Pozice konec = vyjdi(tahy);
+                rekalkulace(konec);
                 if (initmin > minimum_vc())
                 {
-                    yo = char5;
+                    nejlepsi = tahy;
                     initmin = minimum_vc();
                 }
             }
             navoleno = new List<char>();
             // With no improvement, including when every count is 99999, AI2 chooses instead.
-            if (yo == null)
+            if (nejlepsi == null)
             {
                 AI2();
                 return;
             }
-            foreach (char c in yo)
+            foreach (char c in nejlepsi)
                 navoleno.Add(c);
             HraZmenena();
         }
