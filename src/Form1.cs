@@ -16,7 +16,7 @@ namespace uloha
             InitializeComponent();
             h = new Hra();
             hraControl1.Nastav(h);
-            hraControl1.RedoX();
+            hraControl1.Obnov();
         }
         #region Stuffs
         private void button1_Click(object sender, EventArgs e)

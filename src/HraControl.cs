@@ -11,7 +11,7 @@ namespace uloha
       Hra h;
       Button[] cbs;
       bool[] aktivni;
-      Button bx;
+      Button zrusit;
       NumericUpDown ny;
       NumericUpDown nx;
       Button button2;
@@ -41,24 +41,24 @@ namespace uloha
 
             }
 
-            bx = new Button();
-            bx.Location = new Point(Width - 100, Height - 20);
-            bx.Size = new Size(100, 20);
-            bx.Text = "Zrušit tah";
-            bx.Enabled = false;
-            bx.Click += new EventHandler(b_Click);
-            Controls.Add(bx);
-            bx.Show();
+            zrusit = new Button();
+            zrusit.Location = new Point(Width - 100, Height - 20);
+            zrusit.Size = new Size(100, 20);
+            zrusit.Text = "Zrušit tah";
+            zrusit.Enabled = false;
+            zrusit.Click += new EventHandler(zrusit_Click);
+            Controls.Add(zrusit);
+            zrusit.Show();
 
             nor.SelectedIndex = 0;
 
         }
 
-        private void b_Click(object sender, EventArgs e)
+        private void zrusit_Click(object sender, EventArgs e)
         {
             // Clears the chosen moves and gives back all nine move buttons of the round.
             h.navoleno = new List<char>();
-            RedoX();
+            Obnov();
             Invalidate();
         }
 
@@ -91,14 +91,14 @@ namespace uloha
           }
       }
 
-      public void RedoX()
+      public void Obnov()
       {
           // Manual input and navigation are allowed only while a game is running and it is not the
           // AI's turn.
           nx.Enabled = h.started && !h.ai;
           ny.Enabled = h.started && !h.ai;
           nor.Enabled = h.started && !h.ai;
-          bx.Enabled = h.started && !h.ai;
+          zrusit.Enabled = h.started && !h.ai;
           button2.Enabled = h.started && !h.ai;
           if (h.started)
           {
@@ -131,7 +131,7 @@ namespace uloha
                   // marshalled to the UI thread with Invoke.
                   this.Invoke((MethodInvoker)(() => 
                     {
-                        RedoX();
+                        Obnov();
                         this.Invalidate();
                     }));
               });

@@ -210,7 +210,7 @@ namespace uloha.Tests
         [Test]
         public void MoveButtonsCancelAndNavigatorLieInsideTheBoardControl()
         {
-            Control[] buttons = MoveButtons().Concat(new[] { hc.Controls["button2"], Field<Button>("bx") }).ToArray();
+            Control[] buttons = MoveButtons().Concat(new[] { hc.Controls["button2"], Field<Button>("zrusit") }).ToArray();
             foreach (Control b in buttons)
                 Assert.IsTrue(hc.ClientRectangle.Contains(b.Bounds), b.Text + " at " + b.Bounds + " outside " + hc.ClientRectangle);
         }
@@ -223,7 +223,7 @@ namespace uloha.Tests
             cbs[0].PerformClick();
             cbs[1].PerformClick();
 
-            Field<Button>("bx").PerformClick();
+            Field<Button>("zrusit").PerformClick();
 
             Assert.AreEqual(0, h.navoleno.Count);
             for (int i = 0; i < Hra.ppoh; i++)
